@@ -978,14 +978,14 @@ namespace Application.View
             // confirmed replay opens the score editor.
             ResultadoDoReplayEnum? resultadoDoReplay = resultado switch
             {
-                MessageBoxResult.Yes => ResultadoDoReplayEnum.Confirmou,
-                MessageBoxResult.No => ResultadoDoReplayEnum.Errado,
+                MessageBoxResult.Yes => ResultadoDoReplayEnum.Aceito,
+                MessageBoxResult.No => ResultadoDoReplayEnum.Rejeitado,
                 _ => null
             };
 
             _matchService.ConcluirReplay(resultadoDoReplay);
 
-            if (resultadoDoReplay == ResultadoDoReplayEnum.Confirmou) AbrirEditorDePlacar();
+            if (resultadoDoReplay == ResultadoDoReplayEnum.Aceito) AbrirEditorDePlacar();
         }
 
         private void AtualizarBotoesDeReplay()

@@ -372,7 +372,7 @@ namespace Application.Views
                 RedLogoAcademia = _redLogoAcademia,
                 MatchNumber = !string.IsNullOrEmpty(txtMatchNumber.Text) ? txtMatchNumber.Text.PadLeft(3, '0') : "001", // Definir número da luta
                 FightId = GetOrCreateFightId(), // Definir ID da luta
-                MatchStatus = MatchStatusEnum.NotStarted // Definir como não iniciada
+                MatchStatus = MatchStatusEnum.NotInitialized // Definir como não iniciada
             };
 
             // Salva as configurações modificadas no banco de dados

@@ -1,0 +1,5 @@
+namespace Domain.Entities;
+
+public class RetratoDaLuta
+{
+}

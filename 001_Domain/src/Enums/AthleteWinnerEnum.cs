@@ -1,0 +1,8 @@
+namespace Domain.Enums;
+
+public enum AthleteWinnerEnum
+{
+    None = 0,
+    Blue = 1,
+    Red = 2,
+}

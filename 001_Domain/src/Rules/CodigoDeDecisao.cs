@@ -38,8 +38,9 @@ public static class CodigoDeDecisao
 
     /// <summary>
     /// Keeping the proposed winner offers the proposed reason first, then the criterion's own
-    /// final-score reason, then the reasons outside the score. Picking the other athlete offers
-    /// only the reasons outside the score.
+    /// final-score reason, then the reasons outside the score; so does a proposal that names no
+    /// winner (a superiority decision). Picking the other athlete offers only the reasons outside
+    /// the score.
     /// </summary>
     public static IReadOnlyList<MotivoVitoriaEnum> Opcoes(
         MotivoVitoriaEnum motivoProposto,
@@ -47,7 +48,7 @@ public static class CodigoDeDecisao
         AthleteWinnerEnum vencedorEscolhido,
         AthleteWinnerEnum vencedorProposto)
     {
-        if (vencedorEscolhido != vencedorProposto)
+        if (vencedorProposto != AthleteWinnerEnum.None && vencedorEscolhido != vencedorProposto)
         {
             return ForaDoPlacar;
         }

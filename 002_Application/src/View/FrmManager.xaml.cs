@@ -355,7 +355,7 @@ namespace Application.View
 
         public void ConfiguraLabels()
         {
-            CrossCutting.Settings.Labels.Interfaces.ILabelsManager labelsManager = Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager;
+            CrossCutting.Settings.Labels.Interfaces.ILabelsManager labelsManager = CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager;
 
             bttnStartRound.Content = labelsManager.StartRound;
 
@@ -401,7 +401,7 @@ namespace Application.View
                 // finish.
                 Dispatcher.Invoke(() =>
                 {
-                    CrossCutting.Settings.Labels.Interfaces.ILabelsManager labelsManager = Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager;
+                    CrossCutting.Settings.Labels.Interfaces.ILabelsManager labelsManager = CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager;
 
                     iconReadyToStart.Fill = _currentMatch.IsConfigured
                                             ? System.Windows.Media.Brushes.LimeGreen
@@ -476,7 +476,7 @@ namespace Application.View
                 {
                     try
                     {
-                        CrossCutting.Settings.Labels.Interfaces.ILabelsManager labelsManager = Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager;
+                        CrossCutting.Settings.Labels.Interfaces.ILabelsManager labelsManager = CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager;
                         if (SerialConnection.IsAnyConnected())
                         {
                             // Re-runs the button-state logic with null arguments; that handler
@@ -558,8 +558,8 @@ namespace Application.View
             }
             else if (btnAddBlueGamJeom.IsEnabled && Keyboard.Modifiers == ModifierKeys.Control && e.Key == Key.B)
             {
-                if (MessageBox.Show(Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager.RemoveBlueGamJeom,
-                                    Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager.Confirm,
+                if (MessageBox.Show(CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager.RemoveBlueGamJeom,
+                                    CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager.Confirm,
                                     MessageBoxButton.YesNo,
                                     MessageBoxImage.Question) == MessageBoxResult.Yes)
                 {
@@ -572,8 +572,8 @@ namespace Application.View
             }
             else if (btnAddRedGamJeom.IsEnabled && Keyboard.Modifiers == ModifierKeys.Control && e.Key == Key.R)
             {
-                if (MessageBox.Show(Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager.RemoveRedGamJeom,
-                                    Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager.Confirm,
+                if (MessageBox.Show(CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager.RemoveRedGamJeom,
+                                    CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager.Confirm,
                                     MessageBoxButton.YesNo,
                                     MessageBoxImage.Question) == MessageBoxResult.Yes)
                 {
@@ -762,7 +762,7 @@ namespace Application.View
                 return;
             }
 
-            ILabelsRetomada textos = Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsRetomada;
+            ILabelsRetomada textos = CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsRetomada;
             bool aceitou = MessageBox.Show(this,
                 string.Format(textos.LutaEncontrada,
                     string.IsNullOrWhiteSpace(retrato.MatchNumber) ? "--" : retrato.MatchNumber,
@@ -967,7 +967,7 @@ namespace Application.View
                 return;
             }
 
-            ILabelsReplay labels = Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsReplay;
+            ILabelsReplay labels = CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsReplay;
             string nome = lado == AthleteWinnerEnum.Blue ? labels.Azul : labels.Vermelho;
             MessageBoxResult resultado = MessageBox.Show(this,
                                                          string.Format(labels.Pergunta, nome),
@@ -990,7 +990,7 @@ namespace Application.View
 
         private void AtualizarBotoesDeReplay()
         {
-            ILabelsReplay labels = Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsReplay;
+            ILabelsReplay labels = CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsReplay;
             AthleteWinnerEnum? emReplay = _matchService?.ReplayEmAndamento;
 
             bttnReplayAzul.Content = string.Format(labels.BotaoAzul, _currentMatch.CotaDeVideoAzul);
@@ -1007,7 +1007,7 @@ namespace Application.View
                 return;
             }
 
-            ILabelsDecisaoFinal labels = Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsDecisaoFinal;
+            ILabelsDecisaoFinal labels = CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsDecisaoFinal;
             if (MessageBox.Show(labels.ConfirmarEncerramentoManual,
                                 labels.Titulo,
                                 MessageBoxButton.YesNo,
@@ -1038,8 +1038,8 @@ namespace Application.View
 
         private void BtnRemoveBlueGamJeom_Click(object sender, RoutedEventArgs e)
         {
-            if (MessageBox.Show(Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager.RemoveBlueGamJeom,
-                                Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager.Confirm,
+            if (MessageBox.Show(CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager.RemoveBlueGamJeom,
+                                CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager.Confirm,
                                 MessageBoxButton.YesNo,
                                 MessageBoxImage.Question) == MessageBoxResult.Yes)
             {
@@ -1073,8 +1073,8 @@ namespace Application.View
                 return;
             }
 
-            if (MessageBox.Show(Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager.AddBlueGamJeom,
-                Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager.Confirm,
+            if (MessageBox.Show(CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager.AddBlueGamJeom,
+                CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager.Confirm,
                 MessageBoxButton.YesNo,
                 MessageBoxImage.Question) == MessageBoxResult.Yes)
             {
@@ -1096,8 +1096,8 @@ namespace Application.View
                 return;
             }
 
-            if (MessageBox.Show(Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager.AddRedGamJeom,
-                Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager.Confirm,
+            if (MessageBox.Show(CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager.AddRedGamJeom,
+                CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager.Confirm,
                 MessageBoxButton.YesNo,
                 MessageBoxImage.Question) == MessageBoxResult.Yes)
             {
@@ -1107,8 +1107,8 @@ namespace Application.View
 
         private void BtnRemoveRedGamJeom_Click(object sender, RoutedEventArgs e)
         {
-            if (MessageBox.Show(Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager.RemoveRedGamJeom,
-                                Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager.Confirm,
+            if (MessageBox.Show(CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager.RemoveRedGamJeom,
+                                CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager.Confirm,
                                 MessageBoxButton.YesNo,
                                 MessageBoxImage.Question) == MessageBoxResult.Yes)
             {
@@ -1163,11 +1163,11 @@ namespace Application.View
                 {
                     _secondScreen = null;
                     bttnExternalScreen.Style = (Style)FindResource("ExternalScreenButtonRed");
-                    bttnExternalScreen.Content = Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager.ExternalScreenOff;
+                    bttnExternalScreen.Content = CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager.ExternalScreenOff;
                 };
 
                 bttnExternalScreen.Style = (Style)FindResource("ExternalScreenButtonGreen");
-                bttnExternalScreen.Content = Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager.ExternalScreenOn;
+                bttnExternalScreen.Content = CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager.ExternalScreenOn;
             }
             else
             {
@@ -1176,7 +1176,7 @@ namespace Application.View
                 _secondScreen.Close();
                 _secondScreen = null;
                 bttnExternalScreen.Style = (Style)FindResource("ExternalScreenButtonRed");
-                bttnExternalScreen.Content = Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager.ExternalScreenOff;
+                bttnExternalScreen.Content = CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager.ExternalScreenOff;
             }
         }
 
@@ -1185,8 +1185,8 @@ namespace Application.View
             // Skips the exit confirmation when the app is closing to install an update. Cancelling
             // leaves every connection and service running.
             if (!EncerrandoParaAtualizacao && MessageBox.Show(this,
-                           Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager.Exit,
-                           Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager.Confirm,
+                           CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager.Exit,
+                           CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager.Confirm,
                            MessageBoxButton.YesNo,
                            MessageBoxImage.Question) != MessageBoxResult.Yes)
             {
@@ -1384,7 +1384,7 @@ namespace Application.View
                 return;
             }
 
-            ILabelsMatchManager labels = Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsMatchManager;
+            ILabelsMatchManager labels = CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsMatchManager;
             MessageBox.Show(string.Format(labels.DatabaseBackupCreated, caminho),
                             labels.FightManagerTitle,
                             MessageBoxButton.OK,

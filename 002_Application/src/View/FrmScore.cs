@@ -1,4 +1,3 @@
-using Application.Presenter;
 using Application.Services;
 using Service.Dto;
 using System;

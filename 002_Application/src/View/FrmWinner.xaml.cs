@@ -24,7 +24,7 @@ namespace Application.View
 
         public void ConfiguraLabels()
         {
-            var _labelsWinner = Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsWinner;
+            var _labelsWinner = CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsWinner;
 
             lblVictory.Text = _labelsWinner.Vitory;
         }

@@ -1,8 +1,10 @@
 namespace Application.Views;
 
 using System;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
+using Button = System.Windows.Controls.Button;
 
 using CrossCutting.Settings;
 using CrossCutting.Settings.Labels.Interfaces;

@@ -48,7 +48,7 @@ namespace Application.Views
 
         private void ConfigureLabels()
         {
-            var labels = Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsMatchManager;
+            var labels = CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsMatchManager;
 
             this.Title = labels.FightManagerTitle;
             colAtletaAzul.Header = labels.BlueAthlete;
@@ -63,7 +63,7 @@ namespace Application.Views
             runAddRowLabel.Text = $"➕ {labels.AddRow}";
             btnReorder.Content = labels.ReorderByFightNumber;
             btnClearAll.Content = labels.ClearAll;
-            btnCarregarOvr.Content = Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsOvr.BotaoCarregar;
+            btnCarregarOvr.Content = CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsOvr.BotaoCarregar;
         }
 
         private void LoadFights()
@@ -89,7 +89,7 @@ namespace Application.Views
             }
             catch (Exception ex)
             {
-                var labels = Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsMatchManager;
+                var labels = CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsMatchManager;
                 MessageBox.Show(
                     string.Format(labels.ErrorLoadingFights, ex.Message),
                     "Erro",
@@ -169,7 +169,7 @@ namespace Application.Views
 
         private void btnClearAll_Click(object sender, RoutedEventArgs e)
         {
-            var labels = Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsMatchManager;
+            var labels = CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsMatchManager;
             var result = MessageBox.Show(
                 labels.ConfirmClearAll,
                 "Confirmação",
@@ -498,7 +498,7 @@ namespace Application.Views
             }
             catch (Exception ex)
             {
-                var labels = Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsMatchManager;
+                var labels = CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsMatchManager;
                 MessageBox.Show(
                     string.Format(labels.ErrorSavingFight, ex.Message),
                     "Erro",
@@ -597,7 +597,7 @@ namespace Application.Views
 
         private void btnMatchLog_Click(object sender, RoutedEventArgs e)
         {
-            var labels = Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsMatchManager;
+            var labels = CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsMatchManager;
             var fight = (sender as FrameworkElement)?.Tag as Domain.Entities.Fight;
             if (fight == null)
                 return;

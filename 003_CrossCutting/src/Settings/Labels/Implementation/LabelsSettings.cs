@@ -1,0 +1,141 @@
+using CrossCutting.Settings.Labels.Interfaces;
+
+namespace CrossCutting.Settings.Labels.Implementation;
+
+public class LabelsSettingsPortuguese : ILabelsSettings
+{
+    public string SerialConnection => "Conexão Serial";
+    public string Sensor => "Sensor";
+    public string ComPort => "Porta COM";
+    public string Connect => "Conectar";
+    public string ConnectionStatus => "Status da Conexão";
+    public string SensorStatus => "Status do Sensor";
+    public string Sensors => "Sensores";
+    public string BodySensors => "Sensores do Colete";
+    public string HeadSensors => "Sensores do Capacete";
+    public string BodyPoints => "Pontos no Colete";
+    public string BodyTechPoints => "Pontos de Giro no Colete";
+    public string HeadPoints => "Pontos na Cabeça";
+    public string HeadTechPoints => "Pontos de Giro na Cabeça";
+    public string PunchPoints => "Pontos de Soco";
+    public string JudgeCount => "Juízes para Confirmar";
+    public string OldVersion => "Versão Antiga";
+    public string Save => "Salvar";
+    public string Close => "Fechar";
+    public string Portuguese => "Português";
+    public string Spanish => "Espanhol";
+    public string English => "Inglês";
+    public string Connected => "Conectado";
+    public string Disconnected => "Desconectado";
+    public string Port => "Porta";
+    public string Checking => "Verificando...";
+    public string SearchingReceivers => "Procurando receptores...";
+    public string NoSerialPortFound => "Nenhuma porta serial encontrada.";
+    public string NoReceiverFound => "Nenhum receptor encontrado.";
+    public string ReceiverFound => "1 receptor encontrado e conectado.";
+    public string ReceiversFound => "{0} receptores encontrados e conectados.";
+    public string SaveSuccessfully => "Salvo com sucesso!";
+    public string JoystickConfig => "Configuração dos Joysticks";
+    public string JoystickHint => "Clique em Capturar e aperte o botão do controle do juiz para aquele golpe. Limpar apaga o botão gravado.";
+    public string JoystickJudge => "Juiz";
+    public string JoystickCapture => "Capturar";
+    public string JoystickClear => "Limpar";
+    public string JoystickWaiting => "Aguardando um botão do controle...";
+    public string ButtonPunch => "Soco";
+    public string ButtonBody => "Colete";
+    public string ButtonTech => "Giro no Colete";
+    public string AthleteBlue => "Azul";
+    public string AthleteRed => "Vermelho";
+}
+
+public class LabelsSettingsSpanish : ILabelsSettings
+{
+    public string SerialConnection => "Conexión Serial";
+    public string Sensor => "Sensor";
+    public string ComPort => "Puerto COM";
+    public string Connect => "Conectar";
+    public string ConnectionStatus => "Estado de la Conexión";
+    public string SensorStatus => "Estado del Sensor";
+    public string Sensors => "Sensores";
+    public string BodySensors => "Sensores del Peto";
+    public string HeadSensors => "Sensores del Casco";
+    public string BodyPoints => "Puntos al Peto";
+    public string BodyTechPoints => "Puntos de Giro al Peto";
+    public string HeadPoints => "Puntos a la Cabeza";
+    public string HeadTechPoints => "Puntos de Giro a la Cabeza";
+    public string PunchPoints => "Puntos de Puño";
+    public string JudgeCount => "Jueces para Confirmar";
+    public string OldVersion => "Versión Antigua";
+    public string Save => "Guardar";
+    public string Close => "Cerrar";
+    public string Portuguese => "Portugués";
+    public string Spanish => "Español";
+    public string English => "Inglés";
+    public string Connected => "Conectado";
+    public string Disconnected => "Desconectado";
+    public string Port => "Puerto";
+    public string Checking => "Verificando...";
+    public string SearchingReceivers => "Buscando receptores...";
+    public string NoSerialPortFound => "No se encontró ningún puerto serial.";
+    public string NoReceiverFound => "No se encontró ningún receptor.";
+    public string ReceiverFound => "1 receptor encontrado y conectado.";
+    public string ReceiversFound => "{0} receptores encontrados y conectados.";
+    public string SaveSuccessfully => "¡Guardado con éxito!";
+    public string JoystickConfig => "Configuración de los Joysticks";
+    public string JoystickHint => "Haga clic en Capturar y pulse el botón del control del juez para ese golpe. Borrar elimina el botón guardado.";
+    public string JoystickJudge => "Juez";
+    public string JoystickCapture => "Capturar";
+    public string JoystickClear => "Borrar";
+    public string JoystickWaiting => "Esperando un botón del control...";
+    public string ButtonPunch => "Puño";
+    public string ButtonBody => "Peto";
+    public string ButtonTech => "Giro al Peto";
+    public string AthleteBlue => "Azul";
+    public string AthleteRed => "Rojo";
+}
+
+public class LabelsSettingsEnglish : ILabelsSettings
+{
+    public string SerialConnection => "Serial Connection";
+    public string Sensor => "Sensor";
+    public string ComPort => "COM Port";
+    public string Connect => "Connect";
+    public string ConnectionStatus => "Connection Status";
+    public string SensorStatus => "Sensor Status";
+    public string Sensors => "Sensors";
+    public string BodySensors => "Body Sensors";
+    public string HeadSensors => "Head Sensors";
+    public string BodyPoints => "Body Points";
+    public string BodyTechPoints => "Turning Body Points";
+    public string HeadPoints => "Head Points";
+    public string HeadTechPoints => "Turning Head Points";
+    public string PunchPoints => "Punch Points";
+    public string JudgeCount => "Judges to Confirm";
+    public string OldVersion => "Old Version";
+    public string Save => "Save";
+    public string Close => "Close";
+    public string Portuguese => "Portuguese";
+    public string Spanish => "Spanish";
+    public string English => "English";
+    public string Connected => "Connected";
+    public string Disconnected => "Disconnected";
+    public string Port => "Port";
+    public string Checking => "Checking...";
+    public string SearchingReceivers => "Searching for receivers...";
+    public string NoSerialPortFound => "No serial port found.";
+    public string NoReceiverFound => "No receiver found.";
+    public string ReceiverFound => "1 receiver found and connected.";
+    public string ReceiversFound => "{0} receivers found and connected.";
+    public string SaveSuccessfully => "Saved successfully!";
+    public string JoystickConfig => "Joystick Setup";
+    public string JoystickHint => "Click Capture and press the judge's controller button for that technique. Clear removes the stored button.";
+    public string JoystickJudge => "Judge";
+    public string JoystickCapture => "Capture";
+    public string JoystickClear => "Clear";
+    public string JoystickWaiting => "Waiting for a controller button...";
+    public string ButtonPunch => "Punch";
+    public string ButtonBody => "Body";
+    public string ButtonTech => "Turning Body";
+    public string AthleteBlue => "Blue";
+    public string AthleteRed => "Red";
+}

@@ -2,7 +2,6 @@ using Application.Joysticks;
 using Application.Joysticks.Contracts;
 using Application.Joysticks.Events;
 using Application.Patterns.Factory;
-using Application.Recursos.Properties;
 using CrossCutting.Patterns.ObserverPattern;
 using CrossCutting.Settings;
 using CrossCutting.Settings.Labels.Interfaces;

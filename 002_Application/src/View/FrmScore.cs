@@ -1,5 +1,4 @@
 using Application.Services;
-using Service.Dto;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -829,7 +828,7 @@ namespace Application.View
             {
                 Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    switch (frameRecept.Hit)
+                    switch (frameRecept?.Hit)
                     {
                         // A punch frame flashes the body sensor picture; there is no separate
                         // punch image.
@@ -845,7 +844,7 @@ namespace Application.View
                             break;
                     }
 
-                    switch (frameRecept.Device)
+                    switch (frameRecept?.Device)
                     {
                         // Button 1 is always flashed here. Its isRed argument is true for a Blue
                         // winner, so the colors are swapped compared with

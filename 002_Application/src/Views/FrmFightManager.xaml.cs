@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using CrossCutting.Settings;
 using CrossCutting.Settings.Labels.Implementation;
-using CrossCutting.Settings.Pages;
 using Domain.Entities;
 using Microsoft.EntityFrameworkCore;
 using System.Windows;
@@ -10,7 +9,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Data;
-using ZenlaNor.Views;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
@@ -18,6 +16,7 @@ using Microsoft.Win32;
 using Service;
 using Service.Wt;
 using Application.Views.Converters;
+using Button = System.Windows.Controls.Button;
 
 namespace Application.Views
 {

@@ -467,7 +467,10 @@ public abstract class MatchServiceBase : IDisposable
         VerificarFim();
     }
 
-    private static int Valor(HitEnum golpe)
+    /// <summary>
+    /// Points of a technique under the rules in force; a registered hit gives none.
+    /// </summary>
+    internal static int Valor(HitEnum golpe)
     {
         GlobalRules regras = GlobalRules.GetInstance();
         return golpe switch

@@ -1,4 +1,3 @@
-using CrossCutting.Settings;
 using Domain.Entities;
 using Domain.Enums;
 
@@ -34,7 +33,7 @@ public sealed class EdicaoDoPlacar
     /// The athlete's techniques plus the points of the opponent's gam-jeoms.
     /// </summary>
     public int Total(AthleteWinnerEnum atleta) =>
-        Golpes(atleta).Sum(Valor) + GamJeoms(atleta == AthleteWinnerEnum.Blue ? AthleteWinnerEnum.Red : AthleteWinnerEnum.Blue).Sum();
+        Golpes(atleta).Sum(MatchServiceBase.Valor) + GamJeoms(atleta == AthleteWinnerEnum.Blue ? AthleteWinnerEnum.Red : AthleteWinnerEnum.Blue).Sum();
 
     /// <param name="mais">Adds one when true, otherwise takes the last one away (none left: no change).</param>
     public void Alterar(AthleteWinnerEnum atleta, HitEnum item, bool mais)
@@ -88,18 +87,4 @@ public sealed class EdicaoDoPlacar
     // One entry per gam-jeom, the points it gave the opponent.
     private List<int> GamJeoms(AthleteWinnerEnum atleta) =>
         atleta == AthleteWinnerEnum.Blue ? Copia.PontosDosGamJeomsAzul : Copia.PontosDosGamJeomsVermelho;
-
-    private static int Valor(HitEnum golpe)
-    {
-        var regras = GlobalRules.GetInstance();
-        return golpe switch
-        {
-            HitEnum.punch => regras.PunchPoints,
-            HitEnum.body => regras.BodyPoints,
-            HitEnum.turningBody => regras.BodyTechPoints,
-            HitEnum.head => regras.HeadPoints,
-            HitEnum.turningHead => regras.HeadTechPoints,
-            _ => 0,
-        };
-    }
 }

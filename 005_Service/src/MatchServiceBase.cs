@@ -129,6 +129,7 @@ public abstract class MatchServiceBase : IDisposable
             case MatchStatusEnum.Paused:
             case MatchStatusEnum.KyeShiTime:
                 _relogioKyeShi.Parar();
+                Avisar(nameof(CurrentMatch.CurrentRoundTimeString));
                 MudarEstado(MatchStatusEnum.Running);
                 _relogio.Iniciar();
                 Registrar("Reinício");
@@ -210,8 +211,9 @@ public abstract class MatchServiceBase : IDisposable
             FimDoRound();
         }
 
-        // The gong marks a period's end; the end of the bout has its own sound (Propor).
-        if (!Luta.IsAguardandoConfirmacao) Depois(() => PlayBoong?.Invoke());
+        // The gong marks a period's end, before any question about it; the end of the bout has
+        // its own sound (Propor).
+        if (!Luta.IsAguardandoConfirmacao) _depois.Insert(0, () => PlayBoong?.Invoke());
     }
 
     /// <summary>

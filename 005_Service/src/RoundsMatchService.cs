@@ -59,6 +59,9 @@ public sealed class RoundsMatchService(CurrentMatch luta, bool hardwareTest, Tim
     private void VencerRound(AthleteWinnerEnum vencedor, MotivoVitoriaEnum motivo)
     {
         _roundPendente = false;
+        // Decided again after going back to the bout: the round's earlier winner no longer counts.
+        if (Luta.BlueRoundsWinList.Remove(Luta.CurrentRound)) Luta.BlueRoundsWin--;
+        if (Luta.RedRoundsWinList.Remove(Luta.CurrentRound)) Luta.RedRoundsWin--;
         if (vencedor == AthleteWinnerEnum.Blue)
         {
             Luta.BlueRoundsWin++;

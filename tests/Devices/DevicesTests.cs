@@ -44,6 +44,21 @@ public class DevicesTests
             (quadro.Device, quadro.Hit, quadro.AthleteWinner, quadro.Power, quadro.Battery));
     }
 
+    // FrmSettings attaches on SelectionChanged and again in its constructor, then detaches once on closing.
+    [Fact]
+    public void Observador_AnexadoDuasVezes_SaiComUmDetach()
+    {
+        SerialConnection receptor = new();
+        Observador observador = new();
+        receptor.Attach(observador);
+        receptor.Attach(observador);
+        receptor.Detach(observador);
+
+        receptor.Notify(null);
+
+        Assert.Empty(observador.Recebidos);
+    }
+
     [Fact]
     public void RespostaDaSonda_MarcaQueHaReceptorSemGerarQuadro()
     {

@@ -140,6 +140,11 @@ public sealed class MatchServiceTests : IDisposable
     [Fact]
     public void LutaPorRoundsVencidaPorDoisAZero()
     {
+        MatchServiceBase.SolicitarDecisaoFinal = proposta =>
+        {
+            _propostas.Add(proposta);
+            return DecisaoDoOperador.VoltarALuta;
+        };
         var (luta, servico) = Nova(Configuracao(VictoryCriteriaEnum.Rounds));
 
         servico.Run();
@@ -151,8 +156,10 @@ public sealed class MatchServiceTests : IDisposable
         servico.Run();
         servico.AddBlueHeadPoint(true);
         Passar(10);
+        // Back to the bout, Timeout decides the round again without counting it twice.
+        servico.Timeout();
 
-        Assert.Equal([new PropostaDeResultado(Azul, MotivoVitoriaEnum.RoundsVencidos)], _propostas);
+        Assert.Equal(Enumerable.Repeat(new PropostaDeResultado(Azul, MotivoVitoriaEnum.RoundsVencidos), 2), _propostas);
         Assert.Equal([1, 2], luta.BlueRoundsWinList);
     }
 
@@ -160,9 +167,12 @@ public sealed class MatchServiceTests : IDisposable
     public void RoundEmpatadoVaiAoOperadorComOsFatosDoDesempate()
     {
         DecisaoDeDesempate? recebida = null;
+        int gongos = 0, gongosAntes = -1;
+        MatchServiceBase.PlayBoong = () => gongos++;
         MatchServiceBase.RequestRoundWinner = decisao =>
         {
             recebida = decisao;
+            gongosAntes = gongos;
             return new RespostaDoRound(Vermelho);
         };
         var (luta, servico) = Nova(Configuracao(VictoryCriteriaEnum.Rounds));
@@ -175,7 +185,7 @@ public sealed class MatchServiceTests : IDisposable
 
         Assert.Equal((Vermelho, MotivoVitoriaEnum.DesempatePorGolpes), (recebida!.VencedorSugerido, recebida.Motivo));
         Assert.Equal((1, 1), (recebida.Vermelho.PontosDeSoco, recebida.Vermelho.Hits));
-        Assert.Equal(1, luta.RedRoundsWin);
+        Assert.Equal((1, 1), (luta.RedRoundsWin, gongosAntes));
         Assert.True(luta.IsRestTime);
     }
 
@@ -241,6 +251,10 @@ public sealed class MatchServiceTests : IDisposable
 
         Assert.True(luta.IsPaused);
         Assert.Equal("0:07", luta.CurrentRoundTimeString);
+        servico.KyeShiTime();
+        _avisos.Clear();
+        servico.RunOrPause();
+        Assert.Contains(nameof(CurrentMatch.CurrentRoundTimeString), _avisos);
     }
 
     [Fact]

@@ -199,7 +199,7 @@ public sealed class WtTests : IDisposable
         var luta = new CurrentMatch(new MatchConfiguration()) { MatchNumber = numero, TotalBluePoints = azul, TotalRedPoints = vermelho };
         _servico.DefinirLuta(luta);
         luta.AthleteWinner = vencedor;
-        luta.MatchLogs = [new MatchLog { TypeOfEvent = "Fim da luta", MatchWinnerReason = MotivoVitoriaEnum.MaisPontos }];
+        luta.MotivoVitoria = MotivoVitoriaEnum.MaisPontos;
         luta.MatchStatus = MatchStatusEnum.Finished;
         luta.OnPropertyChanged(nameof(CurrentMatch.IsFinished));
         return luta;

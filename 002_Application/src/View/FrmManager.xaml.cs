@@ -341,6 +341,8 @@ namespace Application.View
             globalRules.JoystickConfiguration.AplicarDe(JoystickConfigSerializer.Desserializar(globalRulesModel.JoystickConfig));
             globalRules.GeneralConfiguration.DifferentialScore = globalRulesModel.MatchConfiguration.DifferentialScore;
             globalRules.GeneralConfiguration.MaxGamJeom = globalRulesModel.MatchConfiguration.MaxGamJeom;
+            globalRules.GeneralConfiguration.GamJeomLateSeconds = globalRulesModel.MatchConfiguration.GamJeomLateSeconds;
+            globalRules.GeneralConfiguration.GamJeomLatePoints = globalRulesModel.MatchConfiguration.GamJeomLatePoints;
             globalRules.GeneralConfiguration.CotaDeVideo = ReplayDeVideo.NormalizarCota(globalRulesModel.MatchConfiguration.CotaDeVideo);
             globalRules.GeneralConfiguration.Rounds = globalRulesModel.MatchConfiguration.Rounds;
             globalRules.GeneralConfiguration.RoundTime = globalRulesModel.MatchConfiguration.RoundTime;

@@ -199,7 +199,8 @@ public class SerialConnection : ISubject
     public void Attach(IObserver observer)
     {
         lock (_observadores)
-            _observadores.Add(observer);
+            if (!_observadores.Contains(observer))
+                _observadores.Add(observer);
     }
 
     public void Detach(IObserver observer)

@@ -183,10 +183,7 @@ public sealed class ServicoWt
             if (!_numerosDaQuadra.TryGetValue(CargaDeLutaWt.NormalizarNumero(luta.MatchNumber), out string? numero))
                 return;
 
-            // The match service logs the reason with the end of the bout before it raises IsFinished.
-            MotivoVitoriaEnum motivo = luta.MatchLogs.LastOrDefault(l => l.MatchWinnerReason is not null)?.MatchWinnerReason
-                ?? MotivoVitoriaEnum.NaoInformado;
-            var resultado = new ResultadoWt(numero, luta.AthleteWinner, CodigoDeDecisao.De(motivo),
+            var resultado = new ResultadoWt(numero, luta.AthleteWinner, CodigoDeDecisao.De(luta.MotivoVitoria),
                 luta.TotalBluePoints, luta.TotalRedPoints, luta.BlueRoundsWin, luta.RedRoundsWin,
                 luta.BlueGamJeom, luta.RedGamJeom);
             if (resultado == _ultimoDaLuta)

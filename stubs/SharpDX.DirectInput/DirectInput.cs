@@ -112,14 +112,12 @@ public sealed class Joystick : IDisposable
         return Enumerable.Range(0, quantidade).Select(_ => _fila.Dequeue()).ToArray();
     }
 
-    public void Unacquire()
+    public void Dispose()
     {
         if (_fd >= 0)
             close(_fd);
         _fd = -1;
     }
-
-    public void Dispose() => Unacquire();
 
     // struct js_event { u32 time; s16 value; u8 type; u8 number; }: type 1 button, 2 axis, 0x80 initial state.
     private void LerLinux()

@@ -17,7 +17,7 @@ public class JoystickConfiguration
     /// <summary>
     /// The default map: 3 judges x (punch, body, turning) x (blue, red), nothing captured.
     /// </summary>
-    public static List<Button> Padrao() =>
+    private static List<Button> Padrao() =>
         (from juiz in Juizes
          from golpe in Golpes
          from atleta in Atletas

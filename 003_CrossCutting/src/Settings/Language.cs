@@ -40,8 +40,6 @@ public class Language
         _ => portugues,
     };
 
-    // One line per label set, in this form:
-    // public ILabelsX GetLabelsX => Escolher<ILabelsX>(new LabelsXPortuguese(), new LabelsXSpanish(), new LabelsXEnglish());
     public ILabelsPotencia GetLabelsPotencia => Escolher<ILabelsPotencia>(new LabelsPotenciaPortuguese(), new LabelsPotenciaSpanish(), new LabelsPotenciaEnglish());
     public ILabelsLogs GetLabelsLogs => Escolher<ILabelsLogs>(new LabelsLogsPortuguese(), new LabelsLogsSpanish(), new LabelsLogsEnglish());
     public ILabelsManager GetLabelsManager => Escolher<ILabelsManager>(new LabelsManagerPortuguese(), new LabelsManagerSpanish(), new LabelsManagerEnglish());

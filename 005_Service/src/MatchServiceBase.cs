@@ -377,21 +377,20 @@ public abstract class MatchServiceBase : IDisposable
         votos.RemoveAll(v => _tempo.GetElapsedTime(v.Quando, agora) > JanelaDosJuizes);
         if (!votos.Exists(v => v.Juiz == juiz)) votos.Add((juiz, agora));
 
-        if (votos.Count >= PontuacaoPadrao.NormalizarConfirmacaoDeJuizes(GlobalRules.GetInstance().JudgesCountToConfirm))
-        {
-            string juizes = string.Join(", ", votos.Select(v => v.Juiz));
-            votos.Clear();
-            Pontuar(atleta, golpe, juizes);
-        }
+        bool confirmado = votos.Count >= PontuacaoPadrao.NormalizarConfirmacaoDeJuizes(GlobalRules.GetInstance().JudgesCountToConfirm);
+        if (confirmado) Pontuar(atleta, golpe, string.Join(", ", votos.Select(v => v.Juiz)));
 
+        // The confirming judges are published with the point, so the scoreboard's row shows them;
+        // the next tick publishes the emptied list.
         PublicarVotos();
+        if (confirmado) votos.Clear();
     }
 
     private void PodarVotos()
     {
         long agora = _tempo.GetTimestamp();
-        int podados = _votos.Values.Sum(votos => votos.RemoveAll(v => _tempo.GetElapsedTime(v.Quando, agora) > JanelaDosJuizes));
-        if (podados > 0) PublicarVotos();
+        foreach (var votos in _votos.Values) votos.RemoveAll(v => _tempo.GetElapsedTime(v.Quando, agora) > JanelaDosJuizes);
+        PublicarVotos();
     }
 
     /// <summary>
@@ -700,6 +699,7 @@ public abstract class MatchServiceBase : IDisposable
         Avisar(nameof(CurrentMatch.CurrentRound));
         AvisarGamJeom();
         VerificarFim();
+        if (Luta.IsRestTime) RoundEditadoNoDescanso();
     });
 
     /// <summary>
@@ -710,8 +710,16 @@ public abstract class MatchServiceBase : IDisposable
     }
 
     /// <summary>
+    /// The score of the round just played was edited during the rest.
+    /// </summary>
+    protected virtual void RoundEditadoNoDescanso()
+    {
+    }
+
+    /// <summary>
     /// Puts back the saved clock, round, quota and golden-round state, and leaves the bout paused
-    /// (or ready for the next round when it was saved between rounds).
+    /// (or ready for the next round when it was saved between rounds, or awaiting the decision
+    /// it was saved awaiting).
     /// </summary>
     public void ConcluirRetomada(RetratoDaLuta retrato) => Agir(() =>
     {
@@ -730,6 +738,9 @@ public abstract class MatchServiceBase : IDisposable
                 break;
             case MatchStatusEnum.ReadyToStart:
                 MudarEstado(MatchStatusEnum.ReadyToStart);
+                break;
+            case MatchStatusEnum.AguardandoConfirmacao when retrato.Proposta is not null:
+                Propor(retrato.Proposta);
                 break;
             default:
                 MudarEstado(MatchStatusEnum.Paused);
@@ -843,7 +854,7 @@ public abstract class MatchServiceBase : IDisposable
     /// </summary>
     private RetratoDaLuta? Retrato() => Luta.IsNotInitialized || Luta.IsFinished
         ? null
-        : RetratoDaLuta.De(Luta, _relogio.Restante, _tempo.GetUtcNow().UtcDateTime);
+        : RetratoDaLuta.De(Luta, _relogio.Restante, _tempo.GetUtcNow().UtcDateTime, _proposta);
 
     /// <summary>
     /// Stops the clock and lets go of the receivers and listeners, saving a last snapshot of a

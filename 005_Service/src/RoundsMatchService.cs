@@ -54,6 +54,11 @@ public sealed class RoundsMatchService(CurrentMatch luta, bool hardwareTest, Tim
         if (_roundPendente) FimDoRound();
     });
 
+    /// <summary>
+    /// The round is decided again from the edited score; a new winner stays in the rest.
+    /// </summary>
+    protected override void RoundEditadoNoDescanso() => FimDoRound();
+
     protected override void Vencer(AthleteWinnerEnum vencedor, MotivoVitoriaEnum motivo) => VencerRound(vencedor, motivo);
 
     private void VencerRound(AthleteWinnerEnum vencedor, MotivoVitoriaEnum motivo)
@@ -80,10 +85,10 @@ public sealed class RoundsMatchService(CurrentMatch luta, bool hardwareTest, Tim
         int configurados = Luta.MatchConfiguration.Rounds;
         if (Math.Max(Luta.BlueRoundsWin, Luta.RedRoundsWin) >= configurados / 2 + 1)
             Propor(new(vencedor, MotivoVitoriaEnum.RoundsVencidos));
-        else if (Luta.CurrentRound < configurados)
-            Descansar();
-        else
+        else if (Luta.CurrentRound >= configurados)
             Propor(PropostaAtual());
+        else if (!Luta.IsRestTime)
+            Descansar();
     }
 
     /// <summary>

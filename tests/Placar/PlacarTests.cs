@@ -28,10 +28,11 @@ public class PlacarTests
         Sincronizar([DeviceEnum.Judge1], []);
         Assert.Equal([(HitEnum.punch, "1", false)], matriz.Linhas.Select(Normal));
 
-        // Judge 2 confirms: the service clears the votes as it scores, the row keeps its judge.
+        // Judge 2 confirms: the service publishes both judges with the point, then empties the list.
         golpes.Add(HitEnum.punch);
+        Sincronizar([DeviceEnum.Judge1, DeviceEnum.Judge2], []);
         Sincronizar([], []);
-        Assert.Equal([(HitEnum.punch, "1", true)], matriz.Linhas.Select(Normal));
+        Assert.Equal([(HitEnum.punch, "1,2", true)], matriz.Linhas.Select(Normal));
 
         // A body vote that lapses leaves nothing; a sensor turning kick sits in the body column.
         Sincronizar([], [DeviceEnum.Judge3]);
@@ -39,7 +40,7 @@ public class PlacarTests
         Sincronizar([], []);
         golpes.AddRange([HitEnum.turningBody, HitEnum.hit]);
         Sincronizar([], []);
-        Assert.Equal([(HitEnum.punch, "1", true), (HitEnum.body, "", true)], matriz.Linhas.Select(Normal));
+        Assert.Equal([(HitEnum.punch, "1,2", true), (HitEnum.body, "", true)], matriz.Linhas.Select(Normal));
 
         // Fourteen points: only the newest twelve rows stay; a new vote pushes out the oldest.
         golpes.AddRange(Enumerable.Repeat(HitEnum.head, 12));

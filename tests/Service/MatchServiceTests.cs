@@ -3,6 +3,7 @@ using Domain.Entities;
 using Domain.Enums;
 using Microsoft.Extensions.Time.Testing;
 using Service;
+using Service.Placar;
 using Service.Retomada;
 
 namespace Tests.Service;
@@ -300,8 +301,35 @@ public sealed class MatchServiceTests : IDisposable
         servico.DevicePressPunch(DeviceEnum.Judge3, Azul);
 
         Assert.Equal([HitEnum.punch], luta.BlueHits);
-        Assert.Empty(luta.JudgeBluePunch);
         Assert.Equal("Judge2, Judge3", luta.MatchLogs[^1].RefereeButtons);
+    }
+
+    [Theory]
+    [InlineData(1)]
+    [InlineData(2)]
+    public void LinhaDoPontoJulgadoMostraTodosOsJuizesQueOConfirmaram(int juizes)
+    {
+        GlobalRules.GetInstance().JudgesCountToConfirm = juizes;
+        var (luta, servico) = Nova();
+        // As FrmScore does on each change: votes first, then points.
+        MatrizDePontos matriz = new(12);
+        luta.PropertyChanged += (_, _) =>
+        {
+            matriz.SincronizarVotos(HitEnum.punch, luta.JudgeBluePunch);
+            matriz.SincronizarVotos(HitEnum.body, luta.JudgeBlueBody);
+            matriz.SincronizarVotos(HitEnum.head, luta.JudgeBlueHead);
+            matriz.SincronizarPontos(luta.BlueHits);
+        };
+        servico.Run();
+
+        DeviceEnum[] confirmaram = new[] { DeviceEnum.Judge3, DeviceEnum.Judge1 }[..juizes];
+        foreach (DeviceEnum juiz in confirmaram) servico.DevicePressPunch(juiz, Azul);
+        Passar(1.5);
+
+        LinhaDaMatrizDePontos linha = Assert.Single(matriz.Linhas);
+        Assert.Equal((HitEnum.punch, true), (linha.Golpe, linha.TemPonto));
+        Assert.Equal(confirmaram, linha.Juizes);
+        Assert.Empty(luta.JudgeBluePunch);
     }
 
     [Fact]
@@ -458,7 +486,68 @@ public sealed class MatchServiceTests : IDisposable
     }
 
     [Fact]
+    public void EdicaoNoDescansoDecideDeNovoORoundJogadoSemReiniciarODescanso()
+    {
+        var (luta, servico) = Nova(Configuracao(VictoryCriteriaEnum.Rounds));
+        servico.Run();
+        servico.AddBluePunchPoint(true);
+        Passar(12);
+        Assert.Equal([1], luta.BlueRoundsWinList);
+
+        EdicaoDoPlacar edicao = new(luta);
+        edicao.Alterar(Vermelho, HitEnum.head, mais: true);
+        servico.AplicarEdicaoDoPlacar(edicao.Copia, edicao.Logs);
+
+        Assert.Equal((0, 1), (luta.BlueRoundsWin, luta.RedRoundsWin));
+        Assert.Equal([1], luta.RedRoundsWinList);
+        Assert.True(luta.IsRestTime);
+        Passar(3);
+        Assert.Equal((true, 2), (luta.IsReady, luta.CurrentRound));
+    }
+
+    [Fact]
+    public void LutaGuardadaAguardandoADecisaoVoltaAguardandoComAMesmaProposta()
+    {
+        var (retomada, _) = GuardarERetomar((_, servico) =>
+        {
+            servico.Run();
+            servico.AddBlueGamJeom();
+            servico.AddBlueGamJeom();
+        });
+
+        PropostaDeResultado proposta = new(Vermelho, MotivoVitoriaEnum.GamJeomMaximo);
+        Assert.True(retomada.IsAguardandoConfirmacao);
+        Assert.Equal([proposta, proposta], _propostas);
+    }
+
+    [Fact]
     public void RetratoGravadoNoMeioDaLutaRetomaPlacarRoundERelogioPausado()
+    {
+        CurrentMatch? luta = null;
+        var (retomada, novo) = GuardarERetomar((lutaGuardada, servico) =>
+        {
+            luta = lutaGuardada;
+            servico.Run();
+            Passar(15);
+            servico.Run();
+            servico.AddBlueBodyPoint(true);
+            servico.AddRedGamJeom();
+            Passar(3.2);
+        });
+
+        Assert.True(retomada.IsPaused);
+        Assert.Equal((2, 3, 0, 1), (retomada.CurrentRound, retomada.TotalBluePoints, retomada.TotalRedPoints, retomada.RedGamJeom));
+        Assert.Equal(("0:07", "0:07"), (luta!.CurrentRoundTimeString, retomada.CurrentRoundTimeString));
+        novo.RunOrPause();
+        Passar(7);
+        Assert.True(retomada.IsRestTime);
+    }
+
+    /// <summary>
+    /// Plays a bout with a file snapshot guard, closes it, and resumes the saved snapshot in a new
+    /// service as FrmManager does.
+    /// </summary>
+    private (CurrentMatch Retomada, MatchServiceBase Novo) GuardarERetomar(Action<CurrentMatch, MatchServiceBase> lutar)
     {
         string pasta = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
         GuardaDeRetratoEmArquivo guarda = new(pasta);
@@ -466,12 +555,7 @@ public sealed class MatchServiceTests : IDisposable
         try
         {
             var (luta, servico) = Nova();
-            servico.Run();
-            Passar(15);
-            servico.Run();
-            servico.AddBlueBodyPoint(true);
-            servico.AddRedGamJeom();
-            Passar(3.2);
+            lutar(luta, servico);
             servico.Dispose();
 
             RetratoDaLuta retrato = guarda.Carregar()!;
@@ -479,13 +563,7 @@ public sealed class MatchServiceTests : IDisposable
             MatchServiceBase novo = new PointsMatchService(retomada, false, _tempo);
             _servicos.Add(novo);
             novo.ConcluirRetomada(retrato);
-
-            Assert.True(retomada.IsPaused);
-            Assert.Equal((2, 3, 0, 1), (retomada.CurrentRound, retomada.TotalBluePoints, retomada.TotalRedPoints, retomada.RedGamJeom));
-            Assert.Equal(("0:07", "0:07"), (luta.CurrentRoundTimeString, retomada.CurrentRoundTimeString));
-            novo.RunOrPause();
-            Passar(7);
-            Assert.True(retomada.IsRestTime);
+            return (retomada, novo);
         }
         finally
         {

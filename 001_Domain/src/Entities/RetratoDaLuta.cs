@@ -41,7 +41,12 @@ public class RetratoDaLuta
     public List<MatchLog> MatchLogs { get; set; } = [];
     public DateTime SalvoEm { get; set; }
 
-    public static RetratoDaLuta De(CurrentMatch luta, TimeSpan tempoRestante, DateTime salvoEm) => new()
+    /// <summary>
+    /// The result awaiting the operator's decision, when the bout was saved awaiting it.
+    /// </summary>
+    public PropostaDeResultado? Proposta { get; set; }
+
+    public static RetratoDaLuta De(CurrentMatch luta, TimeSpan tempoRestante, DateTime salvoEm, PropostaDeResultado? proposta = null) => new()
     {
         MatchConfiguration = luta.MatchConfiguration,
         FightId = luta.FightId,
@@ -71,6 +76,7 @@ public class RetratoDaLuta
         CotaDeVideoVermelho = luta.CotaDeVideoVermelho,
         MatchLogs = [.. luta.MatchLogs],
         SalvoEm = salvoEm,
+        Proposta = proposta,
     };
 
     /// <summary>

@@ -869,6 +869,8 @@ namespace Application.View
 
         private void SetLogo()
         {
+            _formScore.SetLogo(GlobalRules.GetInstance().Logo);
+            _secondScreen?.SetLogo();
         }
 
         private void BttnStartRound_Click(object sender, RoutedEventArgs e)

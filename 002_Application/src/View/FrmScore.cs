@@ -114,6 +114,20 @@ namespace Application.View
             }
         }
 
+        /// <summary>Shows the event logo, or nothing when there is none.</summary>
+        public void SetLogo(System.Drawing.Image? logo)
+        {
+            if (logo == null)
+            {
+                imgLogo.Source = null;
+                return;
+            }
+            using var ms = new MemoryStream();
+            logo.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+            ms.Position = 0;
+            imgLogo.Source = BitmapFrame.Create(ms, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
+        }
+
         private void LoadFlagOrLogo(Image imageControl, string countryCode, byte[]? logoBytes)
         {
             // A non-empty club logo wins over the country flag. If decoding fails, it falls back
@@ -830,9 +844,10 @@ namespace Application.View
                 {
                     switch (frameRecept?.Hit)
                     {
-                        // A punch frame flashes the body sensor picture; there is no separate
-                        // punch image.
+                        // A punch or body frame flashes the body sensor picture; there is no
+                        // separate punch image.
                         case HitEnum.punch:
+                        case HitEnum.body:
                             FlashSensorImage(frameRecept.AthleteWinner == AthleteWinnerEnum.Red ? picRedBodyTest : picBlueBodyTest, 
                                            frameRecept.AthleteWinner == AthleteWinnerEnum.Red ? _redBodyGrayImage : _blueBodyGrayImage, 
                                            frameRecept.AthleteWinner == AthleteWinnerEnum.Red ? _redBodyImage : _blueBodyImage);

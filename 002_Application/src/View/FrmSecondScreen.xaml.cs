@@ -32,6 +32,7 @@ namespace Application.View
             // FrmScore.
             _formScore = new FrmScore(currentMatch, true, false);
             panelScore.Child = _formScore;
+            SetLogo();
             // Subscribe before Closed is wired so the handler always has an event to unhook;
             // DesassinarReplay stops the service from keeping this window alive after it closes.
             AssinarReplay(matchService);
@@ -139,6 +140,7 @@ namespace Application.View
 
         public void SetLogo()
         {
+            _formScore.SetLogo(GlobalRules.GetInstance().Logo);
         }
 
         public void ScaleLabels(float scaleY)

@@ -187,6 +187,21 @@ public sealed class WtTests : IDisposable
         Assert.Equal((0, 0), (_servico.Situacao.Pendentes, _servico.Situacao.Recusados));
     }
 
+    [Fact]
+    public async Task LutaListadaAntesDeReiniciarAindaTemOResultadoEnviado()
+    {
+        await ParearAsync();
+        await _servico.BuscarLutasAsync();
+
+        // A fresh service, as after the program restarts, follows the bout on screen.
+        var reiniciado = new ServicoWt();
+        Decidir("007", AthleteWinnerEnum.Blue, 5, 2, reiniciado);
+        await reiniciado.TestarConexaoAsync(null);
+
+        Assert.Equal((0, 0), (reiniciado.Situacao.Pendentes, reiniciado.Situacao.Recusados));
+        Assert.Equal(["102"], (await reiniciado.BuscarLutasAsync()).Lutas.Select(l => l.Numero));
+    }
+
     private async Task ParearAsync()
     {
         ResultadoPareamentoWt pareado = await _servico.ParearAsync(_servidor.EmitirCodigo(1));
@@ -194,10 +209,10 @@ public sealed class WtTests : IDisposable
     }
 
     /// <summary>A bout on screen decided by points, as the match service ends it.</summary>
-    private CurrentMatch Decidir(string numero, AthleteWinnerEnum vencedor, int azul, int vermelho)
+    private CurrentMatch Decidir(string numero, AthleteWinnerEnum vencedor, int azul, int vermelho, ServicoWt? servico = null)
     {
         var luta = new CurrentMatch(new MatchConfiguration()) { MatchNumber = numero, TotalBluePoints = azul, TotalRedPoints = vermelho };
-        _servico.DefinirLuta(luta);
+        (servico ?? _servico).DefinirLuta(luta);
         luta.AthleteWinner = vencedor;
         luta.MotivoVitoria = MotivoVitoriaEnum.MaisPontos;
         luta.MatchStatus = MatchStatusEnum.Finished;

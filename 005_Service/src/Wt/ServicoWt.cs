@@ -57,7 +57,8 @@ public sealed class ServicoWt
     private readonly SemaphoreSlim _envio = new(1, 1);
     private readonly List<ResultadoWt> _pendentes = [];
     private readonly List<ResultadoWt> _recusados = [];
-    // Court numbers (padded as CurrentMatch keeps them) of the bouts fetched from the results system.
+    // Court numbers (padded as CurrentMatch keeps them) of the bouts fetched from the results system,
+    // kept in a file beside the configuration so that a restart still sends their results.
     private readonly Dictionary<string, string> _numerosDaQuadra = [];
     private readonly Timer _reenvio;
     private EstadoIntegracaoWt? _contato;
@@ -68,11 +69,20 @@ public sealed class ServicoWt
     public ServicoWt()
     {
         Configuracao = ConfiguracaoWt.Carregar();
+        try
+        {
+            _numerosDaQuadra = JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(ArquivoDeNumeros)) ?? [];
+        }
+        catch (Exception erro) when (erro is IOException or JsonException or UnauthorizedAccessException)
+        {
+        }
         _reenvio = new Timer(_ => { if (Situacao.Pendentes > 0) _ = EnviarPendentesAsync(); },
             null, IntervaloDeReenvio, IntervaloDeReenvio);
     }
 
     public ConfiguracaoWt Configuracao { get; private set; }
+
+    private static string ArquivoDeNumeros => Path.Combine(Path.GetDirectoryName(ConfiguracaoWt.Arquivo)!, "wt-lutas.json");
 
     public event Action<SituacaoWt>? SituacaoAlterada;
 
@@ -141,6 +151,7 @@ public sealed class ServicoWt
             {
                 foreach (LutaWt luta in lutas)
                     _numerosDaQuadra[CargaDeLutaWt.NormalizarNumero(luta.Numero)] = luta.Numero;
+                File.WriteAllText(ArquivoDeNumeros, JsonSerializer.Serialize(_numerosDaQuadra));
             }
             return new RespostaLutasWt(resposta, lutas);
         }

@@ -324,12 +324,17 @@ public sealed class MatchServiceTests : IDisposable
 
         DeviceEnum[] confirmaram = new[] { DeviceEnum.Judge3, DeviceEnum.Judge1 }[..juizes];
         foreach (DeviceEnum juiz in confirmaram) servico.DevicePressPunch(juiz, Azul);
+        Assert.Single(matriz.Linhas);
         Passar(1.5);
 
         LinhaDaMatrizDePontos linha = Assert.Single(matriz.Linhas);
         Assert.Equal((HitEnum.punch, true), (linha.Golpe, linha.TemPonto));
         Assert.Equal(confirmaram, linha.Juizes);
         Assert.Empty(luta.JudgeBluePunch);
+
+        // The same judges confirming the next punch show on its row too.
+        foreach (DeviceEnum juiz in confirmaram) servico.DevicePressPunch(juiz, Azul);
+        Assert.Equal([true, true], matriz.Linhas.Select(l => l.TemPonto && l.Juizes.SequenceEqual(confirmaram)));
     }
 
     [Fact]

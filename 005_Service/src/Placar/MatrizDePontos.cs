@@ -10,9 +10,10 @@ public sealed record LinhaDaMatrizDePontos(HitEnum Golpe, IReadOnlyList<DeviceEn
 
 /// <summary>
 /// The rows the scoreboard shows for one athlete, newest last, at most the given number (the
-/// oldest go first). Sync the votes first, then the points: the match service clears the votes of
-/// a technique as it scores it, so a pending row whose votes are gone waits for the points to
-/// take it and is dropped only if none does.
+/// oldest go first). Sync the votes first, then the points: the match service publishes the
+/// confirming judges with the point and empties the list on its next tick, so the same votes may
+/// be synced again after their row scored (they open no new row), and a pending row whose votes
+/// are gone is dropped unless a point takes it.
 /// </summary>
 public sealed class MatrizDePontos
 {
@@ -20,6 +21,7 @@ public sealed class MatrizDePontos
     private readonly List<LinhaDaMatrizDePontos> _linhas = [];
     private readonly List<HitEnum> _pontosLidos = [];
     private readonly HashSet<HitEnum> _semVotos = [];
+    private readonly Dictionary<HitEnum, List<DeviceEnum>> _votosLidos = [];
 
     public MatrizDePontos(int maximoDeLinhas)
     {
@@ -33,6 +35,7 @@ public sealed class MatrizDePontos
         _linhas.Clear();
         _pontosLidos.Clear();
         _semVotos.Clear();
+        _votosLidos.Clear();
     }
 
     public void SincronizarVotos(HitEnum golpe, IEnumerable<DeviceEnum> juizes)
@@ -44,9 +47,12 @@ public sealed class MatrizDePontos
         if (votos.Count == 0)
         {
             if (pendente >= 0) _semVotos.Add(golpe);
+            _votosLidos.Remove(golpe);
             return;
         }
 
+        if (pendente < 0 && _votosLidos.TryGetValue(golpe, out var lidos) && lidos.SequenceEqual(votos)) return;
+        _votosLidos[golpe] = votos;
         _semVotos.Remove(golpe);
         if (pendente >= 0)
             _linhas[pendente] = _linhas[pendente] with { Juizes = votos };

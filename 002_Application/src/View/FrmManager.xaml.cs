@@ -325,7 +325,8 @@ namespace Application.View
             }
             else
             {
-                using MemoryStream streamLogo = new(globalRulesModel.Logo, 0, globalRulesModel.Logo.Length);
+                // Not disposed: the image reads from this stream for as long as it lives.
+                MemoryStream streamLogo = new(globalRulesModel.Logo, 0, globalRulesModel.Logo.Length);
 
                 globalRules.Logo = System.Drawing.Image.FromStream(streamLogo);
             }
@@ -596,7 +597,8 @@ namespace Application.View
 
             // In the old-version layout, the number and function keys act as the three judges and
             // the letter keys as operator points. This block runs after the else-if chain above,
-            // so R may also trigger an operator head point after the penalty checks.
+            // so R may also trigger an operator head point after the penalty checks, but Ctrl+R
+            // stays the penalty removal only.
             if (GlobalRules.GetInstance().OldVersion)
             {
                 if (e.Key == Key.D1)
@@ -672,7 +674,7 @@ namespace Application.View
                 {
                     AcionarPontoOperador(AthleteWinnerEnum.Red, HitEnum.BodyHit);
                 }
-                else if (e.Key == Key.R)
+                else if (e.Key == Key.R && Keyboard.Modifiers != ModifierKeys.Control)
                 {
                     AcionarPontoOperador(AthleteWinnerEnum.Red, HitEnum.HeadHit);
                 }
@@ -1277,8 +1279,8 @@ namespace Application.View
             for (int i = 0; i < pixels.Length; i += 4)
             {
                 // The luminance weights 0.299, 0.587 and 0.114 sum to 1, so the result stays
-                // within 0..255. For example, bytes (100, 200, 50) give 29.9 + 117.4 + 5.7 = 153.
-                byte gray = (byte)(pixels[i] * 0.299 + pixels[i + 1] * 0.587 + pixels[i + 2] * 0.114);
+                // within 0..255. For example, bytes (100, 200, 50) give 11.4 + 117.4 + 14.95 = 143.
+                byte gray = (byte)(pixels[i] * 0.114 + pixels[i + 1] * 0.587 + pixels[i + 2] * 0.299);
                 pixels[i] = gray;
                 pixels[i + 1] = gray;
                 pixels[i + 2] = gray;

@@ -92,10 +92,15 @@ namespace Application.View
 
         private void LoadCountryFlag(Image imageControl, string countryCode)
         {
-            // Null image or empty code leaves the current Source unchanged, including a previous
-            // athlete's flag.
-            if (imageControl == null || string.IsNullOrEmpty(countryCode))
+            if (imageControl == null)
                 return;
+
+            // An empty code clears the image, so a previous athlete's flag is not left shown.
+            if (string.IsNullOrEmpty(countryCode))
+            {
+                imageControl.Source = null;
+                return;
+            }
 
             // A failed lookup or a missing resource is ignored and leaves the old image.
             try
@@ -861,17 +866,16 @@ namespace Application.View
 
                     switch (frameRecept?.Device)
                     {
-                        // Button 1 is always flashed here. Its isRed argument is true for a Blue
-                        // winner, so the colors are swapped compared with
+                        // Button 1 is always flashed here, in the winner's color as in
                         // FlashJoystickHardwareTest.
                         case DeviceEnum.judge1:
-                            FlashJoystickButton(1, 1, frameRecept.AthleteWinner == AthleteWinnerEnum.Blue);
+                            FlashJoystickButton(1, 1, frameRecept.AthleteWinner == AthleteWinnerEnum.Red);
                             break;
                         case DeviceEnum.judge2:
-                            FlashJoystickButton(2, 1, frameRecept.AthleteWinner == AthleteWinnerEnum.Blue);
+                            FlashJoystickButton(2, 1, frameRecept.AthleteWinner == AthleteWinnerEnum.Red);
                             break;
                         case DeviceEnum.judge3:
-                            FlashJoystickButton(3, 1, frameRecept.AthleteWinner == AthleteWinnerEnum.Blue);
+                            FlashJoystickButton(3, 1, frameRecept.AthleteWinner == AthleteWinnerEnum.Red);
                             break;
                     }
                 }));
@@ -1035,11 +1039,11 @@ namespace Application.View
             source.CopyPixels(data, stride, 0);
 
             // Assumes 4 bytes per pixel in B,G,R,A order; alpha at i+3 is left as is. Weights
-            // 0.299/0.587/0.114 go to blue/green/red here, so pure blue (255,0,0 in BGRA) gives
-            // gray 76.
+            // 0.114/0.587/0.299 go to blue/green/red, so pure blue (255,0,0 in BGRA) gives
+            // gray 29.
             for (int i = 0; i < data.Length; i += 4)
             {
-                byte gray = (byte)(data[i] * 0.299 + data[i + 1] * 0.587 + data[i + 2] * 0.114);
+                byte gray = (byte)(data[i] * 0.114 + data[i + 1] * 0.587 + data[i + 2] * 0.299);
                 data[i] = gray;
                 data[i + 1] = gray;
                 data[i + 2] = gray;
@@ -1112,6 +1116,7 @@ namespace Application.View
                         HitEnum.body => 2,
                         HitEnum.turningBody => 2,
                         HitEnum.head => 3,
+                        HitEnum.turningHead => 3,
                         _ => 0
                     };
 
@@ -1189,6 +1194,7 @@ namespace Application.View
 
         public void CleanUp()
         {
+            CurrentMatch.PropertyChanged -= CurrentMatch_PropertyChanged;
             SerialConnection.GetInstance(0).Detach(this);
             SerialConnection.GetInstance(1).Detach(this);
             SerialConnection.GetInstance(2).Detach(this);

@@ -49,6 +49,9 @@ namespace Application.View
                 var screens = Screen.AllScreens;
                 if (screens.Length > 1)
                 {
+                    // Screen bounds are in device pixels and window positions in device-independent
+                    // units, so both are converted with the display scaling.
+                    var dispositivo = PresentationSource.FromVisual(this).CompositionTarget;
                     // Tela principal = aquela onde está a janela principal da aplicação, não
                     // a marcada como PrimaryScreen do Windows, achada pelo topo-esquerda da MainWindow;
                     // a "secundária" é a outra.
@@ -60,8 +63,9 @@ namespace Application.View
                         // Left/Top are cast to int for WorkingArea.Contains; a main window whose
                         // top-left sits off every monitor falls back to the Windows primary
                         // screen.
-                        double mainLeft = mainWindow.Left;
-                        double mainTop = mainWindow.Top;
+                        var mainTopLeft = dispositivo.TransformToDevice.Transform(new System.Windows.Point(mainWindow.Left, mainWindow.Top));
+                        double mainLeft = mainTopLeft.X;
+                        double mainTop = mainTopLeft.Y;
                         primaryScreen = screens.FirstOrDefault(s => s.WorkingArea.Contains((int)mainLeft, (int)mainTop));
                     }
 
@@ -78,10 +82,12 @@ namespace Application.View
                     // Order matters: Manual placement and bounds must be set before maximizing, or
                     // the window maximizes on whatever monitor it opened on.
                     WindowStartupLocation = WindowStartupLocation.Manual;
-                    Left = secondaryScreen.Bounds.Left;
-                    Top = secondaryScreen.Bounds.Top;
-                    Width = secondaryScreen.Bounds.Width;
-                    Height = secondaryScreen.Bounds.Height;
+                    var topLeft = dispositivo.TransformFromDevice.Transform(new System.Windows.Point(secondaryScreen.Bounds.Left, secondaryScreen.Bounds.Top));
+                    var size = dispositivo.TransformFromDevice.Transform(new System.Windows.Point(secondaryScreen.Bounds.Width, secondaryScreen.Bounds.Height));
+                    Left = topLeft.X;
+                    Top = topLeft.Y;
+                    Width = size.X;
+                    Height = size.Y;
                     // Bounds rather than WorkingArea, so the scoreboard covers the taskbar area of
                     // the second monitor.
                     WindowState = WindowState.Maximized;

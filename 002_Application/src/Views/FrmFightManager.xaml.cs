@@ -399,15 +399,15 @@ namespace Application.Views
             if (editedItem is not Fight editedFight)
                 return;
 
-            // Matches a CSV-imported number, since both paths pad to three digits: "7" becomes
-            // "007". Longer values are kept, so "1234" stays as it is. Blank input becomes an
-            // empty string.
-            editedFight.MatchNumber = NormalizeMatchNumber(editedFight.MatchNumber);
-
             // Save the fight after cell edit ends
             Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
             {
                 dgvFights.CommitEdit(DataGridEditingUnit.Cell, true);
+                // Padded here, once the binding has written the typed value. Matches a
+                // CSV-imported number, since both paths pad to three digits: "7" becomes "007".
+                // Longer values are kept, so "1234" stays as it is. Blank input becomes an
+                // empty string.
+                editedFight.MatchNumber = NormalizeMatchNumber(editedFight.MatchNumber);
                 SaveFight(editedFight);
             }));
         }

@@ -241,8 +241,9 @@ namespace Application.Views
             }
 
             // Victory by rounds always uses three rounds. The rounds box is disabled in that mode,
-            // so the value cannot be changed afterwards.
-            if (cbxVictoryBy.Text == VictoryRoundsLabel)
+            // so the value cannot be changed afterwards. The selected item is read because Text
+            // still holds the previous choice during SelectionChanged.
+            if ((cbxVictoryBy.SelectedItem as ComboBoxItem)?.Content as string == VictoryRoundsLabel)
             {
                 cbxRounds.Text = "3";
             }
@@ -252,9 +253,9 @@ namespace Application.Views
 
         private void AtualizarDisponibilidadePorCriterio()
         {
-            // Any text other than exactly the rounds label counts as victory by points. This
-            // matches the fallback to Points when the configuration is built.
-            bool vitoriaPorPontos = cbxVictoryBy.Text != VictoryRoundsLabel;
+            // Any selection other than the rounds item counts as victory by points. This matches
+            // the fallback to Points when the configuration is built.
+            bool vitoriaPorPontos = (cbxVictoryBy.SelectedItem as ComboBoxItem)?.Content as string != VictoryRoundsLabel;
 
             cbxRounds.IsEnabled = vitoriaPorPontos;
             txtGoldenRoundMinutes.IsEnabled = vitoriaPorPontos;
@@ -266,7 +267,8 @@ namespace Application.Views
             // Each field goes through Convert.ToInt32, so text that is empty or not a number
             // throws FormatException and an out-of-range value throws OverflowException. A
             // negative minute or second count added to new DateTime() throws
-            // ArgumentOutOfRangeException. ConfiguracaoBaseParaOvr catches exactly these three.
+            // ArgumentOutOfRangeException. ConfiguracaoBaseParaOvr and BttnSave_Click catch
+            // exactly these three.
             // Times are kept as a time of day on the base date: 2 and 30 become 00:02:30, and
             // PreencherConfiguracao reads them back through Minute and Second only.
             var configuracao = new MatchConfiguration
@@ -337,7 +339,17 @@ namespace Application.Views
         private void BttnSave_Click(object sender, RoutedEventArgs e)
         {
             // Cria configuração com base nos valores atuais da tela, sem sobrescrever configurações existentes
-            var newConfiguration = MontarConfiguracaoDaTela();
+            MatchConfiguration newConfiguration;
+            try
+            {
+                newConfiguration = MontarConfiguracaoDaTela();
+            }
+            catch (Exception ex) when (ex is FormatException || ex is OverflowException || ex is ArgumentOutOfRangeException)
+            {
+                // A field left empty or not a number keeps the window open to be corrected.
+                MessageBox.Show(this, ex.Message, "", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
 
             // Atualiza a configuração global com os novos valores específicos
             var GlobalConfig = GlobalRules.GetInstance().GeneralConfiguration;

@@ -498,7 +498,7 @@ namespace Application.Views
             // unchanged, so transparency is kept.
             for (int i = 0; i < pixels.Length; i += 4)
             {
-                byte gray = (byte)(pixels[i] * 0.299 + pixels[i + 1] * 0.587 + pixels[i + 2] * 0.114);
+                byte gray = (byte)(pixels[i] * 0.114 + pixels[i + 1] * 0.587 + pixels[i + 2] * 0.299);
                 pixels[i] = gray;
                 pixels[i + 1] = gray;
                 pixels[i + 2] = gray;
@@ -589,8 +589,10 @@ namespace Application.Views
                 }
                 context.SaveChanges();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, "", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
             }
 
             MessageBox.Show(CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsSettings.SaveSuccessfully, "", MessageBoxButton.OK, MessageBoxImage.Information);
@@ -1145,12 +1147,14 @@ namespace Application.Views
 
         private void EngineCaptura_Action(object? sender, Joysticks.Events.ActionEventArgs e)
         {
-            if (_slotEmCaptura == null)
+            // Read once: the UI thread may clear the slot while this thread checks it.
+            var slot = _slotEmCaptura;
+            if (slot == null)
                 return;
 
             // Each engine reports its own judge; presses from another judge's controller are
             // ignored.
-            if (JuizPorInstancia(e.Instance) != _slotEmCaptura.Joystick)
+            if (JuizPorInstancia(e.Instance) != slot.Joystick)
                 return;
 
             // O evento chega da thread do DirectInput; marshala para a UI.
@@ -1185,16 +1189,17 @@ namespace Application.Views
 
         private void BttnSalvarJoystick_Click(object sender, RoutedEventArgs e)
         {
-            SalvarJoystick();
+            if (!SalvarJoystick())
+                return;
             MessageBox.Show(
                 CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsSettings.SaveSuccessfully,
                 "", MessageBoxButton.OK, MessageBoxImage.Information);
         }
 
         /// <summary>
-        /// Salva a configuração do joystick direto no banco.
+        /// Salva a configuração do joystick direto no banco; false quando a gravação falha.
         /// </summary>
-        private void SalvarJoystick()
+        private bool SalvarJoystick()
         {
             try
             {
@@ -1209,9 +1214,12 @@ namespace Application.Views
                     rules.JoystickConfig = json;
                     context.SaveChanges();
                 }
+                return true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, "", MessageBoxButton.OK, MessageBoxImage.Error);
+                return false;
             }
         }
 
@@ -1243,7 +1251,9 @@ namespace Application.Views
             {
                 logo.Source = new BitmapImage(new Uri(openFileDialog.FileName));
                 // The image held here is the one that BttnSalvar_Click writes to the database.
+                var logoAnterior = GlobalRules.GetInstance().Logo;
                 GlobalRules.GetInstance().Logo = System.Drawing.Image.FromFile(openFileDialog.FileName);
+                logoAnterior?.Dispose();
             }
         }
 

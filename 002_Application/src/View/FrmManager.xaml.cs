@@ -99,7 +99,7 @@ namespace Application.View
             // Seeds a placeholder match from the global defaults so the scoreboard and service
             // have a valid object before any fight is chosen. It is marked unconfigured so Start
             // stays blocked.
-            CurrentMatch initialCurrentMatch = new(
+            CurrentMatch currentMatch = new(
                 new MatchConfiguration
                 {
                     DifferentialScore = GlobalRules.GetInstance().GeneralConfiguration.DifferentialScore,
@@ -112,9 +112,7 @@ namespace Application.View
                     VictoryCriteria = GlobalRules.GetInstance().GeneralConfiguration.VictoryCriteria,
                 });
 
-            initialCurrentMatch.IsConfigured = false;
-
-            CurrentMatch currentMatch = initialCurrentMatch;
+            currentMatch.IsConfigured = false;
 
             MatchFactory matchFactory = new(currentMatch);
 
@@ -134,11 +132,11 @@ namespace Application.View
 
             MatchServiceBase.GuardaDeRetrato = _guardaDeRetrato;
 
-            Service.MatchServiceBase.PlayBoong = Application.Services.PlayerService.PlayBoong;
-            Service.MatchServiceBase.PlayDeduction = Application.Services.PlayerService.PlayDeduction;
-            Service.MatchServiceBase.PlayHitBody = Application.Services.PlayerService.PlayHitBody;
-            Service.MatchServiceBase.PlayHitHead = Application.Services.PlayerService.PlayHitHead;
-            Service.MatchServiceBase.PlayMboong = Application.Services.PlayerService.PlayMboong;
+            MatchServiceBase.PlayBoong = Application.Services.PlayerService.PlayBoong;
+            MatchServiceBase.PlayDeduction = Application.Services.PlayerService.PlayDeduction;
+            MatchServiceBase.PlayHitBody = Application.Services.PlayerService.PlayHitBody;
+            MatchServiceBase.PlayHitHead = Application.Services.PlayerService.PlayHitHead;
+            MatchServiceBase.PlayMboong = Application.Services.PlayerService.PlayMboong;
             Application.Services.PlayerService.Preload();
 
             _formScore = new FrmScore(currentMatch, false, false);
@@ -357,7 +355,7 @@ namespace Application.View
 
         public void ConfiguraLabels()
         {
-            CrossCutting.Settings.Labels.Interfaces.ILabelsManager labelsManager = CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager;
+            ILabelsManager labelsManager = CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager;
 
             bttnStartRound.Content = labelsManager.StartRound;
 
@@ -403,15 +401,15 @@ namespace Application.View
                 // finish.
                 Dispatcher.Invoke(() =>
                 {
-                    CrossCutting.Settings.Labels.Interfaces.ILabelsManager labelsManager = CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager;
+                    ILabelsManager labelsManager = CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager;
 
                     iconReadyToStart.Fill = _currentMatch.IsConfigured
-                                            ? System.Windows.Media.Brushes.LimeGreen
-                                            : System.Windows.Media.Brushes.Red;
+                                            ? Brushes.LimeGreen
+                                            : Brushes.Red;
 
                     lblNotConfigured.Foreground = _currentMatch.IsConfigured
-                                                ? System.Windows.Media.Brushes.LimeGreen
-                                                : System.Windows.Media.Brushes.Red;
+                                                ? Brushes.LimeGreen
+                                                : Brushes.Red;
 
                     lblNotConfigured.Text = _currentMatch.IsConfigured
                                             ? labelsManager.Configured
@@ -478,22 +476,22 @@ namespace Application.View
                 {
                     try
                     {
-                        CrossCutting.Settings.Labels.Interfaces.ILabelsManager labelsManager = CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager;
+                        ILabelsManager labelsManager = CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsManager;
                         if (SerialConnection.IsAnyConnected())
                         {
                             // Re-runs the button-state logic with null arguments; that handler
                             // never reads sender or args, so this is only a way to recompute which
                             // buttons are enabled.
                             _currentMatch_PropertyChanged(null, null);
-                            iconConnected.Fill = System.Windows.Media.Brushes.LimeGreen;
-                            lblNotConnected.Foreground = System.Windows.Media.Brushes.LimeGreen;
+                            iconConnected.Fill = Brushes.LimeGreen;
+                            lblNotConnected.Foreground = Brushes.LimeGreen;
                             lblNotConnected.Text = labelsManager.Connected;
                         }
                         else
                         {
                             _currentMatch_PropertyChanged(null, null);
-                            iconConnected.Fill = System.Windows.Media.Brushes.Red;
-                            lblNotConnected.Foreground = System.Windows.Media.Brushes.Red;
+                            iconConnected.Fill = Brushes.Red;
+                            lblNotConnected.Foreground = Brushes.Red;
                             lblNotConnected.Text = labelsManager.NotConnected;
                         }
 
@@ -1332,7 +1330,7 @@ namespace Application.View
 
         private static void AtualizarIndicadorDeSensor(
             bool vivo,
-            System.Windows.Controls.Image imagem,
+            Image imagem,
             BitmapSource? colorida,
             BitmapSource? cinza,
             TextBlock bateria,
@@ -1359,25 +1357,25 @@ namespace Application.View
                 label.Text = $"{battery}%";
                 if (battery >= 50)
                 {
-                    label.Foreground = new SolidColorBrush(System.Windows.Media.Color.FromRgb(76, 175, 80));
-                    icon.Fill = new SolidColorBrush(System.Windows.Media.Color.FromRgb(76, 175, 80));
+                    label.Foreground = new SolidColorBrush(Color.FromRgb(76, 175, 80));
+                    icon.Fill = new SolidColorBrush(Color.FromRgb(76, 175, 80));
                 }
                 else if (battery >= 20)
                 {
-                    label.Foreground = new SolidColorBrush(System.Windows.Media.Color.FromRgb(255, 152, 0));
-                    icon.Fill = new SolidColorBrush(System.Windows.Media.Color.FromRgb(255, 152, 0));
+                    label.Foreground = new SolidColorBrush(Color.FromRgb(255, 152, 0));
+                    icon.Fill = new SolidColorBrush(Color.FromRgb(255, 152, 0));
                 }
                 else
                 {
-                    label.Foreground = new SolidColorBrush(System.Windows.Media.Color.FromRgb(244, 67, 54));
-                    icon.Fill = new SolidColorBrush(System.Windows.Media.Color.FromRgb(244, 67, 54));
+                    label.Foreground = new SolidColorBrush(Color.FromRgb(244, 67, 54));
+                    icon.Fill = new SolidColorBrush(Color.FromRgb(244, 67, 54));
                 }
             }
             else
             {
                 label.Text = "--";
-                label.Foreground = new SolidColorBrush(System.Windows.Media.Color.FromRgb(80, 80, 80));
-                icon.Fill = new SolidColorBrush(System.Windows.Media.Color.FromRgb(80, 80, 80));
+                label.Foreground = new SolidColorBrush(Color.FromRgb(80, 80, 80));
+                icon.Fill = new SolidColorBrush(Color.FromRgb(80, 80, 80));
             }
         }
 

@@ -371,8 +371,6 @@ namespace Application.View
             {
                 panel.Children.Clear();
 
-                var paleta = PaletaDoPlacar.AmareloDestaque;
-
                 foreach (var round in roundsDisputados)
                 {
                     var roundNumber = round.Round;
@@ -424,7 +422,7 @@ namespace Application.View
                         {
                             Width = 48,
                             Height = 48,
-                            Fill = paleta,
+                            Fill = PaletaDoPlacar.AmareloDestaque,
                             VerticalAlignment = VerticalAlignment.Center
                         };
                     }
@@ -581,7 +579,7 @@ namespace Application.View
                             lblPauseText.Foreground = Brushes.Black;
                             lblTime.Text = CurrentMatch.CurrentRoundTimeString;
                         }
-                        else if (CurrentMatch.IsRestTime == true)
+                        else if (CurrentMatch.IsRestTime)
                         {
                             lblTimeBorder.Background = Brushes.Black;
                             lblTimeBorder.BorderBrush = Brushes.Black;
@@ -591,7 +589,7 @@ namespace Application.View
                             lblPauseText.Text = "";
                             lblPauseText.Foreground = Brushes.White;
                         }
-                        else if (CurrentMatch.IsKyeShi == true)
+                        else if (CurrentMatch.IsKyeShi)
                         {
                             lblTimeBorder.Background = Brushes.Black;
                             lblTimeBorder.BorderBrush = PaletaDoPlacar.AmareloDestaque;
@@ -601,7 +599,7 @@ namespace Application.View
                             lblPauseText.Text = "DOCTOR";
                             lblPauseText.Foreground = Brushes.Black;
                         }
-                        else if (CurrentMatch.IsAguardandoConfirmacao == true)
+                        else if (CurrentMatch.IsAguardandoConfirmacao)
                         {
                             lblTimeBorder.Background = Brushes.Black;
                             lblTimeBorder.BorderBrush = PaletaDoPlacar.AmareloDestaque;
@@ -1024,8 +1022,7 @@ namespace Application.View
             // A relative path under the application pack. Loading is lazy, so a missing resource
             // can fail at first use and not here.
             var uri = new Uri($"pack://application:,,,/{path}");
-            var bitmap = new BitmapImage(uri);
-            return bitmap;
+            return new BitmapImage(uri);
         }
 
         private BitmapSource ConvertToGrayscale(BitmapSource source)

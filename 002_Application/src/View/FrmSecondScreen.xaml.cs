@@ -64,9 +64,7 @@ namespace Application.View
                         // top-left sits off every monitor falls back to the Windows primary
                         // screen.
                         var mainTopLeft = dispositivo.TransformToDevice.Transform(new System.Windows.Point(mainWindow.Left, mainWindow.Top));
-                        double mainLeft = mainTopLeft.X;
-                        double mainTop = mainTopLeft.Y;
-                        primaryScreen = screens.FirstOrDefault(s => s.WorkingArea.Contains((int)mainLeft, (int)mainTop));
+                        primaryScreen = screens.FirstOrDefault(s => s.WorkingArea.Contains((int)mainTopLeft.X, (int)mainTopLeft.Y));
                     }
 
                     if (primaryScreen == null)

@@ -157,7 +157,7 @@ namespace Application.Views
             MatchConfiguration configuracaoAtual = GlobalRules.GetInstance().GeneralConfiguration;
             if (CargaDeLutaWt.ConfiguracaoDiverge(carga.Ovr.Configuracao, configuracaoAtual))
             {
-                resumo += System.Environment.NewLine + System.Environment.NewLine
+                resumo += Environment.NewLine + Environment.NewLine
                     + string.Format(labels.AvisoConfiguracao,
                         CargaDeLutaWt.Descrever(carga.Ovr.Configuracao),
                         CargaDeLutaWt.Descrever(configuracaoAtual));
@@ -395,8 +395,7 @@ namespace Application.Views
                 return;
 
             // Check if edited item is a Fight
-            var editedItem = e.Row.Item;
-            if (editedItem is not Fight editedFight)
+            if (e.Row.Item is not Fight editedFight)
                 return;
 
             // Save the fight after cell edit ends
@@ -418,8 +417,7 @@ namespace Application.Views
                 return;
 
             // Check if edited item is a Fight
-            var editedItem = e.Row.Item;
-            if (editedItem is not Fight editedFight)
+            if (e.Row.Item is not Fight editedFight)
                 return;
 
             // A row commit saves again after the cell-level save. For a fight whose Id was 0 this
@@ -597,7 +595,7 @@ namespace Application.Views
         private void btnMatchLog_Click(object sender, RoutedEventArgs e)
         {
             var labels = CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsMatchManager;
-            var fight = (sender as FrameworkElement)?.Tag as Domain.Entities.Fight;
+            var fight = (sender as FrameworkElement)?.Tag as Fight;
             if (fight == null)
                 return;
 

@@ -271,7 +271,7 @@ namespace Application.Views
             // exactly these three.
             // Times are kept as a time of day on the base date: 2 and 30 become 00:02:30, and
             // PreencherConfiguracao reads them back through Minute and Second only.
-            var configuracao = new MatchConfiguration
+            return new MatchConfiguration
             {
                 Rounds = Convert.ToInt32(cbxRounds.Text),
                 RoundTime = new DateTime().AddMinutes(Convert.ToInt32(txtRoundTimeMinutes.Text)).AddSeconds(Convert.ToInt32(txtRoundTimeSeconds.Text)),
@@ -292,8 +292,6 @@ namespace Application.Views
                 BodyLevel = Convert.ToInt32(txtBodyLevel.Text),
                 HeadLevel = Convert.ToInt32(txtHeadLevel.Text)
             };
-
-            return configuracao;
         }
 
         /// <summary>

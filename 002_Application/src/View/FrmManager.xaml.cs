@@ -225,7 +225,7 @@ namespace Application.View
             else if (_matchService.HardwareTest)
             {
                 _formScore.FlashJoystickHardwareTest(deviceEnum, golpe, atleta);
-                _secondScreen?._formScore.FlashJoystickHardwareTest(deviceEnum, golpe, atleta);
+                _secondScreen?.FormScore.FlashJoystickHardwareTest(deviceEnum, golpe, atleta);
             }
         }
 
@@ -258,7 +258,7 @@ namespace Application.View
             else if (_matchService.HardwareTest)
             {
                 _formScore.FlashSensorHardwareTest(atleta, golpe);
-                _secondScreen?._formScore.FlashSensorHardwareTest(atleta, golpe);
+                _secondScreen?.FormScore.FlashSensorHardwareTest(atleta, golpe);
             }
         }
 
@@ -515,11 +515,11 @@ namespace Application.View
             // Alt turns B and R into system keys, so e.Key is Key.System and the real letter is in
             // SystemKey. This branch must come before the plain B and R penalty checks, or Alt+B
             // would also give a penalty.
-            bool canRecordManualScore = Keyboard.Modifiers == ModifierKeys.Alt &&
-                                        e.Key == Key.System &&
-                                        (e.SystemKey == Key.B || e.SystemKey == Key.R);
+            bool isReplayShortcut = Keyboard.Modifiers == ModifierKeys.Alt &&
+                                    e.Key == Key.System &&
+                                    (e.SystemKey == Key.B || e.SystemKey == Key.R);
 
-            if (canRecordManualScore)
+            if (isReplayShortcut)
             {
                 // Replay requests from the keyboard obey the same enabled state as the buttons, so
                 // a spent video quota or a replay already in progress blocks them too.
@@ -826,9 +826,9 @@ namespace Application.View
             {
                 _matchService.HardwareTestOff();
                 _formScore.HideHardwareTest(); // Oculta o painel no FrmScore
-                if (_secondScreen?._formScore != null)
+                if (_secondScreen?.FormScore != null)
                 {
-                    _secondScreen._formScore.HideHardwareTest(); // Oculta o painel na tela secundária
+                    _secondScreen.FormScore.HideHardwareTest(); // Oculta o painel na tela secundária
                 }
                 bttnHardwareTest.Content = "🔌 HARDWARE TEST";
             }
@@ -836,9 +836,9 @@ namespace Application.View
             {
                 _matchService.HardwareTestOn();
                 _formScore.ShowHardwareTest(); // Exibe o painel no FrmScore
-                if (_secondScreen?._formScore != null)
+                if (_secondScreen?.FormScore != null)
                 {
-                    _secondScreen._formScore.ShowHardwareTest(); // Exibe o painel na tela secundária
+                    _secondScreen.FormScore.ShowHardwareTest(); // Exibe o painel na tela secundária
                 }
                 bttnHardwareTest.Content = "✖ CLOSE HARDWARE TEST";
             }

@@ -19,7 +19,7 @@ namespace Application.View
         /// Scoreboard hosted inside this window; DefinirLuta swaps its match instead of rebuilding
         /// it.
         /// </summary>
-        public readonly FrmScore _formScore;
+        public readonly FrmScore FormScore;
         CurrentMatch _currentMatch;
         MatchServiceBase _matchService;
 
@@ -30,8 +30,8 @@ namespace Application.View
             _matchService = matchService;
             // FrmScore receives this window's match; the meaning of the two flags lives in
             // FrmScore.
-            _formScore = new FrmScore(currentMatch, true, false);
-            panelScore.Child = _formScore;
+            FormScore = new FrmScore(currentMatch, true, false);
+            panelScore.Child = FormScore;
             SetLogo();
             // Subscribe before Closed is wired so the handler always has an event to unhook;
             // DesassinarReplay stops the service from keeping this window alive after it closes.
@@ -109,9 +109,9 @@ namespace Application.View
         /// </summary>
         public void DefinirLuta(CurrentMatch currentMatch, MatchServiceBase matchService)
         {
-            if (_formScore != null)
-                _formScore.SetCurrentMatch(currentMatch);
-            _formScore?.OcultarReplay();
+            if (FormScore != null)
+                FormScore.SetCurrentMatch(currentMatch);
+            FormScore?.OcultarReplay();
             AssinarReplay(matchService);
             _currentMatch = currentMatch;
         }
@@ -139,19 +139,19 @@ namespace Application.View
         void MatchService_ReplayAlterado(SituacaoDoReplay situacao)
         {
             // volta pra thread da UI
-            Dispatcher.Invoke(() => _formScore.ExibirReplay(situacao));
+            Dispatcher.Invoke(() => FormScore.ExibirReplay(situacao));
         }
 
         public void SetLogo()
         {
-            _formScore.SetLogo(GlobalRules.GetInstance().Logo);
+            FormScore.SetLogo(GlobalRules.GetInstance().Logo);
         }
 
         public void ScaleLabels(float scaleY)
         {
-            if (_formScore != null)
+            if (FormScore != null)
             {
-                _formScore.ScaleLabels(scaleY);
+                FormScore.ScaleLabels(scaleY);
             }
         }
 

@@ -24,9 +24,9 @@ namespace Application.View
 
         public void ConfiguraLabels()
         {
-            var _labelsWinner = CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsWinner;
+            var labelsWinner = CrossCutting.Settings.Language.GetInstance(GlobalRules.GetInstance().Language).GetLabelsWinner;
 
-            lblVictory.Text = _labelsWinner.Vitory;
+            lblVictory.Text = labelsWinner.Vitory;
         }
 
         public void ScaleLabels(float scale)

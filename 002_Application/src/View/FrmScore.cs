@@ -16,12 +16,11 @@ using CrossCutting.Settings;
 using Domain.Entities;
 using Domain.Enums;
 using Service.Placar;
-using Application.View;
 
 namespace Application.View
 {
     /// <summary>
-    /// Lógica interna para wpScore.xaml
+    /// Lógica interna para FrmScore.xaml
     /// </summary>
     public partial class FrmScore : UserControl, IObserver
     {

@@ -1,9 +1,4 @@
-using CrossCutting.Settings;
 using Domain.Enums;
-using NAudio.CoreAudioApi;
-using NAudio.Wave;
-using SharpDX.DirectInput;
-using static System.Net.Mime.MediaTypeNames;
 namespace Application.View
 {
     /// <summary>
